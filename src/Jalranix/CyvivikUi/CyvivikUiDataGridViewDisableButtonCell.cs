@@ -1,0 +1,121 @@
+using System.Drawing;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using System.Windows.Forms.VisualStyles;
+
+namespace Jalranix.CyvivikUi
+{
+    /// <summary>
+    /// A grid button cell that can be painted as an unavailable grey box with no button or text.
+    /// </summary>
+    public class CyvivikUiDataGridViewDisableButtonCell : DataGridViewButtonCell
+    {
+        public CyvivikUiDataGridViewDisableButtonCell()
+        {
+            // The cell is disposed only if setting the field throws, since then the flag stays
+            // false.
+            bool bDispose = false;
+
+            try
+            {
+                mbNotAvailable = false;
+                bDispose = true;
+            }
+            finally
+            {
+                if (!bDispose)
+                    base.Dispose(true);
+            }
+        }
+
+        public bool NotAvailable
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get
+            {
+                return mbNotAvailable;
+            }
+            [param: MarshalAs(UnmanagedType.U1)]
+            set
+            {
+                mbNotAvailable = value;
+            }
+        }
+
+        protected override void Paint(Graphics graphics, Rectangle clipBounds, Rectangle cellBounds, 
+            int rowIndex, DataGridViewElementStates elementState, object value, object formattedValue, 
+            string errorText, DataGridViewCellStyle cellStyle, DataGridViewAdvancedBorderStyle advancedBorderStyle, 
+            DataGridViewPaintParts paintParts)
+        {
+            // An unavailable cell paints only its background and border: light grey, or the
+            // selection colour when selected.
+            if (mbNotAvailable)
+            {
+                if ((paintParts & DataGridViewPaintParts.Background) != DataGridViewPaintParts.None)
+                {
+                    Brush brush2;
+
+                    if ((elementState & DataGridViewElementStates.Selected) != DataGridViewElementStates.None)
+                    {
+                        brush2 = new SolidBrush(cellStyle.SelectionBackColor);
+                    }
+                    else
+                    {
+                        brush2 = new SolidBrush(Color.LightGray);
+                    }
+                    
+                    graphics.FillRectangle(brush2, cellBounds);
+                    brush2.Dispose();
+                }
+                
+                if ((paintParts & DataGridViewPaintParts.Border) != DataGridViewPaintParts.None)
+                {
+                    PaintBorder(graphics, clipBounds, cellBounds, cellStyle, advancedBorderStyle);
+                }
+            }
+            else
+            {
+                // The brush here is never disposed.
+                if ((paintParts & DataGridViewPaintParts.Background) != DataGridViewPaintParts.None)
+                {
+                    var brush3 = new SolidBrush(cellStyle.BackColor);
+                    graphics.FillRectangle(brush3, cellBounds);
+                }
+                
+                if ((paintParts & DataGridViewPaintParts.Border) != DataGridViewPaintParts.None)
+                {
+                    PaintBorder(graphics, clipBounds, cellBounds, cellStyle, advancedBorderStyle);
+                }
+                // The button fills the cell minus its border widths, so the border painted above
+                // stays visible.
+                var rect = cellBounds;
+                var rect2 = BorderWidths(advancedBorderStyle);
+                rect.X += rect2.X;
+                rect.Y += rect2.Y;
+                rect.Height -= rect2.Height;
+                rect.Width -= rect2.Width;
+                var state = PushButtonState.Normal;
+                var foreColor = cellStyle.ForeColor;
+                // A read-only cell is drawn as a disabled button with grey text, but it is still
+                // painted as a button.
+                if (ReadOnly)
+                {
+                    state = PushButtonState.Disabled;
+                    foreColor = SystemColors.GrayText;
+                }
+                ButtonRenderer.DrawButton(graphics, rect, state);
+                // Text is drawn only for a string formatted value. A null FormattedValue throws at
+                // GetType.
+                if (FormattedValue.GetType() == typeof(string))
+                {
+                    TextRenderer.DrawText(graphics, (string)FormattedValue, cellStyle.Font, rect,
+                        foreColor, TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.HorizontalCenter |
+                        TextFormatFlags.VerticalCenter);
+                }
+            }
+        }
+
+        protected bool mbNotAvailable = false;
+    }
+}
