@@ -217,6 +217,41 @@ namespace Jalranix.CyvivikUi
             updateDropDownListWidth (null);
         }
 
+        /// <summary>
+        /// Measures the item's text, with the room OnDrawItem gives an image and a scroll bar's
+        /// width when the list scrolls. One item only widens the drop-down; null measures every
+        /// item and sets the width anew, never below the control width or 10.
+        /// </summary>
+        private void updateDropDownListWidth(object item)
+        {
+            int extra = 0;
+            if (mbOwnerDraw && mImgList != null)
+            {
+                extra += mImgList.ImageSize.Width + 8;
+            }
+            if (Items.Count > MaxDropDownItems)
+            {
+                extra += SystemInformation.VerticalScrollBarWidth;
+            }
+
+            if (item != null)
+            {
+                int width = TextRenderer.MeasureText(GetItemText(item), Font).Width + extra;
+                if (width > DropDownWidth)
+                {
+                    DropDownWidth = width;
+                }
+                return;
+            }
+
+            int maxWidth = (Width > 10 ? Width : 10);
+            foreach (object obj in Items)
+            {
+                maxWidth = Math.Max(maxWidth, TextRenderer.MeasureText(GetItemText(obj), Font).Width + extra);
+            }
+            DropDownWidth = maxWidth;
+        }
+
         public void destruct()
         {
         }

@@ -214,6 +214,40 @@ namespace Jalranix.CyvivikUi
 			return true;
 		}
 
+		/// <summary>
+		/// The mirror of saveIntArrToReg: arr (a new one when null) is refilled with the numbers of
+		/// the comma-separated value, or of def when the value is missing.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool loadIntArrFromReg(string regPath, string regSubKey, ref CyvivikIntArray arr, string def)
+		{
+			RegistryKey theKey;
+			String newKeyPath;
+			newKeyPath = m_regPath + "\\" + regPath;
+			theKey = Registry.CurrentUser.CreateSubKey(newKeyPath);
+			if (null == arr)
+			{
+				arr = new CyvivikIntArray();
+			}
+			arr.clear();
+			foreach (int val in parseIntList(Convert.ToString(theKey.GetValue(regSubKey, def))))
+			{
+				arr.add(val);
+			}
+
+			return true;
+		}
+
+		private static List<int> parseIntList(string strVals)
+		{
+			List<int> vals = new List<int>();
+			foreach (string strVal in strVals.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				vals.Add(Convert.ToInt32(strVal));
+			}
+			return vals;
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool saveGridStateToReg(string regPath, CyvivikDataGridViewState state)
 		{
@@ -581,6 +615,68 @@ namespace Jalranix.CyvivikUi
 			}
 			return true;
 		}
+		/// <summary>
+		/// The mirror of saveGridCtrl. The stored entries are matched to the columns in
+		/// column-collection order; entries past the column count are ignored.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		private bool loadGridCtrl(Control ctrl, RegistryKey key)
+		{
+			DataGridView gridCtrl;
+
+			gridCtrl = ctrl as DataGridView;
+			if (null == gridCtrl)
+			{
+				return false;
+			}
+
+			string strWidths = key.GetValue("ColumnWidths") as string;
+			if (null == strWidths)
+			{
+				return false;
+			}
+
+			DataGridViewColumnCollection cols = gridCtrl.Columns;
+			List<int> widths = parseIntList(strWidths);
+			for (int i = 0; i < widths.Count && i < cols.Count; i++)
+			{
+				cols[i].Width = widths[i];
+			}
+
+			// Display indexes are set from the lowest up, so that each move leaves the columns
+			// already placed where they are.
+			List<int> order = parseIntList(Convert.ToString(key.GetValue("ColumnOrder", "")));
+			for (int displayIndex = 0; displayIndex < cols.Count; displayIndex++)
+			{
+				int i = order.IndexOf(displayIndex);
+				if (i >= 0 && i < cols.Count)
+				{
+					cols[i].DisplayIndex = displayIndex;
+				}
+			}
+
+			// The indexes of the hidden properties follow the -123 marker.
+			List<int> visibility = parseIntList(Convert.ToString(key.GetValue("ColumnVisibility", "")));
+			int marker = visibility.IndexOf(-123);
+			foreach (DataGridViewColumn column in cols)
+			{
+				CyvivikPropertyBase pm = column.Tag as CyvivikPropertyBase;
+				if (null != pm)
+				{
+					column.Visible = visibility.IndexOf(pm.Index, marker + 1) < 0;
+				}
+			}
+
+			int sortedColumn = Convert.ToInt32(key.GetValue("SortedColumn", -1));
+			int sortedOrder = Convert.ToInt32(key.GetValue("SortedOrder", -1));
+			if (sortedColumn >= 0 && sortedColumn < cols.Count)
+			{
+				gridCtrl.Sort(cols[sortedColumn], sortedOrder == (int)SortOrder.Descending
+					? System.ComponentModel.ListSortDirection.Descending
+					: System.ComponentModel.ListSortDirection.Ascending);
+			}
+			return true;
+		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool savePropGridCtrl(Control ctrl, RegistryKey key)
 		{
@@ -596,6 +692,31 @@ namespace Jalranix.CyvivikUi
 			pos = getPropertyGridSplitterPos(propGrid);
 			key.SetValue("PropGridSplitter", pos);
 
+
+			return true;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		private bool loadPropGridCtrl(Control ctrl, RegistryKey key)
+		{
+			System.Windows.Forms.PropertyGrid propGrid;
+
+			propGrid = ctrl as System.Windows.Forms.PropertyGrid;
+			if (null == propGrid)
+			{
+				return false;
+			}
+
+			object storedPos = key.GetValue("PropGridSplitter");
+			if (null == storedPos)
+			{
+				return false;
+			}
+			int pos = Convert.ToInt32(storedPos);
+			if (pos > 0)
+			{
+				setPropertyGridSplitterPos(propGrid, pos);
+			}
 
 			return true;
 		}
@@ -876,6 +997,38 @@ namespace Jalranix.CyvivikUi
 				return true;
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// This reads the splitter position from the PropertyGrid's private gridView field and its
+		/// InternalLabelWidth property through reflection. If either is not found, -1 is returned
+		/// instead of throwing.
+		/// </summary>
+		private static int getPropertyGridSplitterPos(PropertyGrid propGrid)
+		{
+			Type t;
+			FieldInfo f;
+			object gridViewholder;
+			PropertyInfo p;
+
+			t = propGrid.GetType();
+			f = t.GetField("gridView", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (f == null)
+			{
+				return -1;
+			}
+			gridViewholder = f.GetValue(propGrid);
+			if (gridViewholder == null)
+			{
+				return -1;
+			}
+			p = gridViewholder.GetType().GetProperty("InternalLabelWidth", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (p == null)
+			{
+				return -1;
+			}
+
+			return Convert.ToInt32(p.GetValue(gridViewholder, null));
 		}
 
 		/// <summary>
