@@ -35,7 +35,9 @@ namespace Jalranix
 			public void ExtCombo_SelectedIndexChanged(object sender, EventArgs e)
 			{
 				EditingControlValueChanged = true;
-				dataGridView.NotifyCurrentCellDirty(true);
+				if (dataGridView != null) {
+					dataGridView.NotifyCurrentCellDirty(true);
+				}
 			}
 
 

@@ -73,7 +73,11 @@ namespace Jalranix.CyvivikUi
 
         public bool OwnerDraw
         {
-            set { mbOwnerDraw = value; }
+            set
+            {
+                mbOwnerDraw = value;
+                DrawMode = value ? DrawMode.OwnerDrawFixed : DrawMode.Normal;
+            }
             get { return mbOwnerDraw; }
         }
 
@@ -166,8 +170,7 @@ namespace Jalranix.CyvivikUi
         {
             bool bHasImgIdx = false;
 
-            // Index equal to Items.Count passes this check, but Items[] would then throw.
-            if (ea.Index >= 0 && ea.Index <= Items.Count)
+            if (ea.Index >= 0 && ea.Index < Items.Count)
             {
                 string item = Items[ea.Index] as string;
                 Rectangle r = ea.Bounds;

@@ -62,7 +62,7 @@ namespace Jalranix.CyvivikUi
             if (DataGridView != null)
             {
                 CyvivikUiTextBoxButtonEditingControl buttonTextBox =
-                    (CyvivikUiTextBoxButtonEditingControl)DataGridView.EditingControl;
+                    DataGridView.EditingControl as CyvivikUiTextBoxButtonEditingControl;
                 if (buttonTextBox != null)
                 {
                     // Hard cast: a Value that is not a string throws, while null passes as null.

@@ -24,11 +24,49 @@ namespace Jalranix.CyvivikUi
 		private WindowStateDelegate LoadStateEvent;
 		private WindowStateDelegate SaveStateEvent;
 
-		public CyvivikWindowState AllowSaveMinimized { get; set; }
+		public event WindowStateDelegate LoadState
+		{
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			add {
+				LoadStateEvent = (WindowStateDelegate)Delegate.Combine(LoadStateEvent, value);
+			}
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			remove {
+				LoadStateEvent = (WindowStateDelegate)Delegate.Remove(LoadStateEvent, value);
+			}
+		}
 
-		public CyvivikWindowState Parent { get; set; }
+		public event WindowStateDelegate SaveState
+		{
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			add {
+				SaveStateEvent = (WindowStateDelegate)Delegate.Combine(SaveStateEvent, value);
+			}
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			remove {
+				SaveStateEvent = (WindowStateDelegate)Delegate.Remove(SaveStateEvent, value);
+			}
+		}
 
-		public CyvivikWindowState RegistryPath { get; set; }
+		public bool AllowSaveMinimized
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get { return m_allowSaveMinimized; }
+			[param: MarshalAs(UnmanagedType.U1)]
+			set { m_allowSaveMinimized = value; }
+		}
+
+		public CyvivikUiDialog Parent
+		{
+			get { return m_parent; }
+			set { m_parent = value; }
+		}
+
+		public string RegistryPath
+		{
+			get { return m_regPath; }
+			set { m_regPath = value; }
+		}
 
 		private bool m_allowSaveMinimized = false;
 		private int m_normalHeight;
@@ -1039,6 +1077,7 @@ namespace Jalranix.CyvivikUi
 		private static ResultStatus setPropertyGridSplitterPos(PropertyGrid propGrid, int newPos)
 		{
 			Type t;
+			FieldInfo f;
 			object gridViewholder;
 			Type gridView;
 			MethodInfo m;
@@ -1049,7 +1088,12 @@ namespace Jalranix.CyvivikUi
 			{
 				return ResultStatus.eUnableToLoadControl;
 			}
-			gridViewholder = t.InvokeMember("gridView", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField, null, propGrid, null);
+			f = t.GetField("gridView", BindingFlags.NonPublic | BindingFlags.Instance);
+			if (f == null)
+			{
+				return ResultStatus.eUnableToLoadControl;
+			}
+			gridViewholder = f.GetValue(propGrid);
 			if (gridViewholder == null)
 			{
 				return ResultStatus.eUnableToLoadControl;
