@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -16,12 +17,17 @@ public class ControlTests
 
     internal static int CountPixels(Bitmap shot, Rectangle area, Color color)
     {
+        return CountPixels(shot, area, pixel => pixel.ToArgb() == color.ToArgb());
+    }
+
+    internal static int CountPixels(Bitmap shot, Rectangle area, Func<Color, bool> test)
+    {
         int count = 0;
         for (int x = area.Left; x < area.Right; x++)
         {
             for (int y = area.Top; y < area.Bottom; y++)
             {
-                if (shot.GetPixel(x, y).ToArgb() == color.ToArgb())
+                if (test(shot.GetPixel(x, y)))
                 {
                     count++;
                 }
@@ -30,9 +36,17 @@ public class ControlTests
         return count;
     }
 
+    /// <summary>
+    /// Text and glyphs drawn in the normal fore colour; grey text and disabled glyphs are lighter.
+    /// </summary>
+    internal static bool IsDark(Color pixel)
+    {
+        return pixel.R < 80 && pixel.G < 80 && pixel.B < 80;
+    }
+
     class DrawnCombo : CyvivikUiComboBoxExtended
     {
-        public void DrawItem(Graphics graphics, int index)
+        public void DrawItemAt(Graphics graphics, int index)
         {
             OnDrawItem(new DrawItemEventArgs(graphics, Font, new Rectangle(0, 0, 100, 20), index, DrawItemState.None));
         }
@@ -66,13 +80,17 @@ public class ControlTests
                 redPixels[i] = CountPixels(Shot(combo), new Rectangle(0, 0, 30, combo.Height), Color.Red);
             }
             Assert.True(redPixels[0] > 50);
+            combo.SelectedIndex = 0;
+            Bitmap shot = Shot(combo);
+            Color background = shot.GetPixel(100, 4);
+            Assert.True(CountPixels(shot, new Rectangle(24, 4, 40, combo.Height - 8), pixel => pixel != background) > 20);
             Assert.Equal(0, redPixels[1]);
             Assert.Equal(0, redPixels[2]);
 
             using (var bitmap = new Bitmap(100, 20))
             using (Graphics graphics = Graphics.FromImage(bitmap))
             {
-                combo.DrawItem(graphics, combo.Items.Count);
+                combo.DrawItemAt(graphics, combo.Items.Count);
             }
         }
     }
@@ -133,6 +151,51 @@ public class ControlTests
             group.expand();
             Assert.False(group.Collapsed);
             Assert.Equal(120, group.Height);
+        }
+    }
+
+    [Fact]
+    public void TextBoxButtonControlRaisesItsEventsAndSwapsItsColours()
+    {
+        var control = new CyvivikUiTextBoxButtonControl { Size = new Size(200, 24) };
+        using (GridTests.Host(control))
+        {
+            control.Dock = DockStyle.None;
+            var raised = new System.Collections.Generic.List<string>();
+            control.TextBoxTextChanged += (sender, e) => raised.Add("text");
+            control.ButtonClicked += (sender, e) => raised.Add("button");
+            control.BackColor = Color.White;
+            control.BackColorReadOnly = Color.Yellow;
+            control.ButtonText = "Pick";
+            control.TextBoxValue = "value";
+            control.Controls.OfType<Button>().Single().PerformClick();
+            Assert.Equal(new[] { "text", "button" }, raised);
+
+            // Mono's DrawToBitmap of a user control leaves its children out.
+            TextBox textBox = control.Controls.OfType<TextBox>().Single();
+            Func<Color> textBoxColour = () => Shot(textBox).GetPixel(5, 5);
+            Assert.Equal(Color.White.ToArgb(), textBoxColour().ToArgb());
+            control.TextReadOnly = true;
+            Assert.Equal(Color.Yellow.ToArgb(), textBoxColour().ToArgb());
+            control.TextReadOnly = false;
+            Assert.Equal(Color.White.ToArgb(), textBoxColour().ToArgb());
+        }
+    }
+
+    [Fact]
+    public void ButtonWidthIsKeptClampedOrMeasured()
+    {
+        using (var control = new CyvivikUiTextBoxButtonControl { Size = new Size(200, 24), ButtonText = "Browse" })
+        {
+            Button button = control.Controls.OfType<Button>().Single();
+            TextBox textBox = control.Controls.OfType<TextBox>().Single();
+
+            Assert.Equal(50, control.setButtonWidth(50));
+            Assert.Equal(new Rectangle(150, 0, 50, 22), button.Bounds);
+            Assert.Equal(150, textBox.Width);
+
+            Assert.Equal(198, control.setButtonWidth(500));
+            Assert.Equal(TextRenderer.MeasureText("Browse", button.Font).Width + 6, control.setButtonWidth(-1));
         }
     }
 }

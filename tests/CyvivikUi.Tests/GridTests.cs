@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Jalranix.CyvivikData.CyvivikProperties;
 using Jalranix.CyvivikEnums;
@@ -107,6 +108,120 @@ public class GridTests
             clickButton(1);
             Assert.Equal(2, grid.Clicks);
             Assert.Same(grid.Rows[0].Cells[1], grid.ClickedBy);
+        }
+    }
+
+    /// <summary>
+    /// Paints a grid whose rows are not available, not available and selected, read-only, and
+    /// normal, all checked, and reads the cells of one of its columns.
+    /// </summary>
+    static void AssertNotAvailableColumnPainted(int column)
+    {
+        var grid = new DataGridView();
+        grid.Columns.Add(new CyvivikUiDataGridViewDisableCheckBoxColumn());
+        grid.Columns.Add(new DataGridViewButtonColumn { CellTemplate = new CyvivikUiDataGridViewDisableButtonCell() });
+        for (int i = 0; i < 4; i++)
+        {
+            grid.Rows.Add(true, "Go");
+        }
+        using (Host(grid))
+        {
+            for (int row = 0; row < 2; row++)
+            {
+                ((CyvivikUiDataGridViewDisableCheckBoxCell)grid.Rows[row].Cells[0]).NotAvailable = true;
+                ((CyvivikUiDataGridViewDisableButtonCell)grid.Rows[row].Cells[1]).NotAvailable = true;
+            }
+            grid.Rows[2].ReadOnly = true;
+            grid.ClearSelection();
+            grid.Rows[1].Selected = true;
+            Bitmap shot = ControlTests.Shot(grid);
+            var cells = new Rectangle[4];
+            for (int row = 0; row < 4; row++)
+            {
+                cells[row] = grid.GetCellDisplayRectangle(column, row, false);
+                cells[row].Inflate(-2, -2);
+            }
+            int area = cells[0].Width * cells[0].Height;
+
+            Assert.Equal(area, ControlTests.CountPixels(shot, cells[0], Color.LightGray));
+            Assert.Equal(area, ControlTests.CountPixels(shot, cells[1], grid.DefaultCellStyle.SelectionBackColor));
+            Assert.Equal(0, ControlTests.CountPixels(shot, cells[2], ControlTests.IsDark));
+            Assert.True(ControlTests.CountPixels(shot, cells[2], SystemColors.GrayText) > 0);
+            Assert.True(ControlTests.CountPixels(shot, cells[3], ControlTests.IsDark) > 0);
+        }
+    }
+
+    [Fact]
+    public void NotAvailableCheckBoxCellIsGreyAndReadOnlyOneDisabled()
+    {
+        AssertNotAvailableColumnPainted(0);
+    }
+
+    [Fact]
+    public void NotAvailableButtonCellIsGreyAndReadOnlyOneDisabled()
+    {
+        AssertNotAvailableColumnPainted(1);
+    }
+
+    [Fact]
+    public void TextBoxButtonEditingControlStoresItsTextAndTellsTheGrid()
+    {
+        var grid = new CallerGrid();
+        grid.Columns.Add(new CyvivikUiTextBoxButtonColumn { Width = 200 });
+        grid.Rows.Add("old");
+        using (Form form = Host(grid))
+        {
+            var other = new TextBox();
+            form.Controls.Add(other);
+            other.BringToFront();
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            Assert.True(grid.BeginEdit(true));
+            // The grid hosts the cell's EditType on .NET Framework; Mono's text box cell puts its
+            // own text box in instead, so the test hosts the editing control the same way.
+            var editor = new CyvivikUiTextBoxButtonEditingControl();
+            typeof(DataGridView).GetProperty("EditingControlInternal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(grid, editor, null);
+            editor.EditingControlDataGridView = grid;
+            editor.Visible = true;
+
+            editor.Controls.OfType<Button>().Single().PerformClick();
+            Assert.Same(editor, grid.ClickedBy);
+
+            editor.Controls.OfType<TextBox>().Single().Focus();
+            editor.TextBoxValue = "typed";
+            other.Focus();
+            Assert.True(editor.EditingControlValueChanged);
+            Assert.True(grid.EndEdit());
+            Assert.Equal("typed", grid.Rows[0].Cells[0].Value);
+        }
+    }
+
+    [Fact]
+    public void TextBoxButtonCellPaintsAndSizesOnlyWithAProperty()
+    {
+        var grid = new CallerGrid();
+        grid.Columns.Add(new CyvivikUiTextBoxButtonColumn { Width = 150, Tag = new CyvivikPropertyStringButton { ButtonText = "...", ButtonWidth = 40 } });
+        grid.Columns.Add(new CyvivikUiTextBoxButtonColumn { Width = 150 });
+        grid.Rows.Add("value", "value");
+        using (Host(grid))
+        {
+            grid.ClearSelection();
+            Bitmap shot = ControlTests.Shot(grid);
+            Rectangle cell = grid.GetCellDisplayRectangle(0, 0, false);
+            var text = new Rectangle(cell.X + 2, cell.Y + 2, cell.Width - 44, cell.Height - 4);
+            var button = new Rectangle(cell.Right - 38, cell.Y + 2, 36, cell.Height - 4);
+            Assert.True(ControlTests.CountPixels(shot, text, ControlTests.IsDark) > 0);
+            Assert.True(ControlTests.CountPixels(shot, button, ControlTests.IsDark) > 0);
+            Assert.True(ControlTests.CountPixels(shot, button, SystemColors.Control) > 100);
+            Rectangle withoutProperty = grid.GetCellDisplayRectangle(1, 0, false);
+            withoutProperty.Inflate(-2, -2);
+            Assert.Equal(0, ControlTests.CountPixels(shot, withoutProperty, ControlTests.IsDark));
+
+            using (Graphics graphics = grid.CreateGraphics())
+            {
+                int textWidth = DataGridViewCell.MeasureTextSize(graphics, "value", grid.Font, TextFormatFlags.VerticalCenter).Width;
+                Assert.Equal(textWidth + 40 + 2, grid.Rows[0].Cells[0].PreferredSize.Width);
+                Assert.Equal(textWidth, grid.Rows[0].Cells[1].PreferredSize.Width);
+            }
         }
     }
 }

@@ -258,4 +258,62 @@ public class WindowStateTests
             Assert.Equal(2, loaded.mSortOrder);
         }
     }
+
+    [Fact]
+    public void DialogSavesOnAnAcceptedCloseOrWithAlwaysSaveAndNotWhileSuspended()
+    {
+        using (var reg = new TestRegistryKey())
+        {
+            Func<DialogResult, bool, Action<CyvivikWindowState>, bool> closeSaves = (result, alwaysSave, beforeClose) =>
+            {
+                string path = reg.Path + "\\" + Guid.NewGuid().ToString("N");
+                CyvivikUiDialog dialog = NewDialog();
+                var state = new CyvivikWindowState(dialog, path, alwaysSave);
+                dialog.Show();
+                beforeClose(state);
+                Close(dialog, result);
+                return Registry.CurrentUser.OpenSubKey(path) != null;
+            };
+            Action<CyvivikWindowState> nothing = state => { };
+
+            Assert.False(closeSaves(DialogResult.Cancel, false, nothing));
+            Assert.True(closeSaves(DialogResult.Cancel, true, nothing));
+            Assert.False(closeSaves(DialogResult.OK, false, state => state.suspendSave()));
+            Assert.True(closeSaves(DialogResult.OK, false, state => { state.suspendSave(); state.restartSave(); }));
+        }
+    }
+
+    [Fact]
+    public void SplitCollapseAndComboSelectionFollowTheirRules()
+    {
+        using (var reg = new TestRegistryKey())
+        using (var dialog = new CyvivikUiDialog())
+        {
+            var state = new CyvivikWindowState(dialog, reg.Path);
+            Assert.False(state.saveControl(new Label { Name = "label" }));
+
+            state.setSaveCollapseState(true);
+            state.saveControl(new SplitContainer { Name = "split", Panel1Collapsed = true });
+            var split = new SplitContainer { Name = "split" };
+            state.loadControl(split);
+            Assert.True(split.Panel1Collapsed);
+            state.setSaveCollapseState(false);
+            state.loadControl(split);
+            Assert.False(split.Panel1Collapsed);
+
+            var combo = new ComboBox { Name = "combo" };
+            combo.Items.AddRange(new object[] { "zero", "one", "two" });
+            combo.SelectedIndex = 2;
+            state.saveControl(combo);
+            Func<object[], int> loadedIndex = items =>
+            {
+                var loaded = new ComboBox { Name = "combo" };
+                loaded.Items.AddRange(items);
+                state.loadControl(loaded);
+                return loaded.SelectedIndex;
+            };
+            Assert.Equal(0, loadedIndex(new object[] { "two", "zero", "one" }));
+            Assert.Equal(2, loadedIndex(new object[] { "0", "1", "2" }));
+        }
+    }
 }
