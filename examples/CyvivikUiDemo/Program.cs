@@ -32,7 +32,7 @@ namespace CyvivikUiDemo
                 Text = "CyvivikUi demo",
                 Collapsible = true,
                 ExpandedWidth = 640,
-                CollapsedWidth = 640,
+                CollapsedWidth = 320,
                 Size = new Size(640, 520),
                 StartPosition = FormStartPosition.Manual
             };

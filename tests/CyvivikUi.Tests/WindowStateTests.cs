@@ -61,8 +61,8 @@ public class WindowStateTests
             saved.Columns[2].Visible = false;
             Assert.True(state.saveControl(saved));
 
-            // Mono's DisplayIndex setter reaches only some orders, so the saved order is the
-            // first one and the loaded grid starts from another.
+            // Mono's DisplayIndex setter reaches only some orders, so the saved order is the one
+            // the columns were added in, and the loaded grid starts from another.
             DataGridView loaded = NewGrid(null, new CyvivikPropertyBase { Index = 3 }, new CyvivikPropertyBase { Index = 7 });
             loaded.Columns[2].DisplayIndex = 0;
             Assert.NotEqual(2, loaded.Columns[2].DisplayIndex);
