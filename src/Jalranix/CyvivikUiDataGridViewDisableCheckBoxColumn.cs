@@ -48,12 +48,13 @@ namespace Jalranix
 
 			/// <summary>
 			/// Clone is what the grid uses to copy the template into new rows; the NotAvailable
-			/// flag is not copied here, so every cloned cell starts with whatever base.Clone gives
-			/// it.
+			/// flag is copied with the cell.
 			/// </summary>
 			public override Object Clone()
 			{
-				return (CyvivikUiDataGridViewDisableCheckBoxCell)base.Clone();
+				CyvivikUiDataGridViewDisableCheckBoxCell cell = (CyvivikUiDataGridViewDisableCheckBoxCell)base.Clone();
+				cell.mbNotAvailable = mbNotAvailable;
+				return cell;
 			}
 
 			public bool NotAvailable

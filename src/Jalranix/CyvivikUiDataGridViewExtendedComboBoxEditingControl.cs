@@ -265,10 +265,9 @@ namespace Jalranix
 
 				string t = "";
 
-				// The cell's own Value is drawn, not the value or formattedValue passed in, so
-				// formatting applied by the grid does not appear.
-				if (this.Value != null) {
-					t = this.Value.ToString();
+				// The formattedValue passed in is drawn, so formatting applied by the grid appears.
+				if (formattedValue != null) {
+					t = formattedValue.ToString();
 				}
 
 				if (Application.RenderWithVisualStyles) {

@@ -117,6 +117,11 @@ public class ControlTests
             Assert.True(combo.DropDownWidth > 60);
             combo.clear();
             Assert.Equal(60, combo.DropDownWidth);
+
+            int dropDowns = 0;
+            combo.DropDown += (sender, e) => dropDowns++;
+            combo.DroppedDown = true;
+            Assert.Equal(1, dropDowns);
         }
     }
 

@@ -54,8 +54,21 @@ public class GridTests
         column.Items.AddRange("one", "two", "three");
         grid.Columns.Add(column);
         grid.Rows.Add("one");
+        grid.Rows.Add("two");
+        grid.CellFormatting += (sender, e) => e.Value = e.RowIndex == 1 ? "" : e.Value;
         using (Host(grid))
         {
+            grid.ClearSelection();
+            Bitmap shot = ControlTests.Shot(grid);
+            Func<int, int> textPixels = row =>
+            {
+                Rectangle cell = grid.GetCellDisplayRectangle(0, row, false);
+                var text = new Rectangle(cell.X + 2, cell.Y + 2, cell.Width - SystemInformation.VerticalScrollBarWidth - 4, cell.Height - 4);
+                return ControlTests.CountPixels(shot, text, pixel => pixel.ToArgb() != grid.DefaultCellStyle.BackColor.ToArgb());
+            };
+            Assert.True(textPixels(0) > 0);
+            Assert.Equal(0, textPixels(1));
+
             grid.CurrentCell = grid.Rows[0].Cells[0];
             Assert.True(grid.BeginEdit(true));
             var combo = Assert.IsAssignableFrom<CyvivikUiComboBoxExtended>(grid.EditingControl);
@@ -112,25 +125,25 @@ public class GridTests
     }
 
     /// <summary>
-    /// Paints a grid whose rows are not available, not available and selected, read-only, and
-    /// normal, all checked, and reads the cells of one of its columns.
+    /// Paints a grid whose rows are not available, not available and selected (both copied from a
+    /// not available template), read-only, and normal, all checked, and reads the cells of one of
+    /// its columns.
     /// </summary>
     static void AssertNotAvailableColumnPainted(int column)
     {
         var grid = new DataGridView();
-        grid.Columns.Add(new CyvivikUiDataGridViewDisableCheckBoxColumn());
-        grid.Columns.Add(new DataGridViewButtonColumn { CellTemplate = new CyvivikUiDataGridViewDisableButtonCell() });
+        var checkColumn = new CyvivikUiDataGridViewDisableCheckBoxColumn();
+        var buttonTemplate = new CyvivikUiDataGridViewDisableButtonCell();
+        grid.Columns.Add(checkColumn);
+        grid.Columns.Add(new DataGridViewButtonColumn { CellTemplate = buttonTemplate });
         for (int i = 0; i < 4; i++)
         {
+            ((CyvivikUiDataGridViewDisableCheckBoxCell)checkColumn.CellTemplate).NotAvailable = i < 2;
+            buttonTemplate.NotAvailable = i < 2;
             grid.Rows.Add(true, "Go");
         }
         using (Host(grid))
         {
-            for (int row = 0; row < 2; row++)
-            {
-                ((CyvivikUiDataGridViewDisableCheckBoxCell)grid.Rows[row].Cells[0]).NotAvailable = true;
-                ((CyvivikUiDataGridViewDisableButtonCell)grid.Rows[row].Cells[1]).NotAvailable = true;
-            }
             grid.Rows[2].ReadOnly = true;
             grid.ClearSelection();
             grid.Rows[1].Selected = true;
@@ -161,6 +174,19 @@ public class GridTests
     public void NotAvailableButtonCellIsGreyAndReadOnlyOneDisabled()
     {
         AssertNotAvailableColumnPainted(1);
+
+        var grid = new DataGridView();
+        grid.Columns.Add(new DataGridViewButtonColumn { CellTemplate = new CyvivikUiDataGridViewDisableButtonCell() });
+        grid.Rows.Add("Go");
+        grid.CellFormatting += (sender, e) => { e.Value = null; e.FormattingApplied = true; };
+        using (Host(grid))
+        {
+            Rectangle cell = grid.GetCellDisplayRectangle(0, 0, false);
+            cell.Inflate(-4, -4);
+            Bitmap shot = ControlTests.Shot(grid);
+            Assert.True(ControlTests.CountPixels(shot, cell, SystemColors.Control) > 100);
+            Assert.Equal(0, ControlTests.CountPixels(shot, cell, ControlTests.IsDark));
+        }
     }
 
     [Fact]

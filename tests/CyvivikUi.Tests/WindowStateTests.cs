@@ -284,7 +284,7 @@ public class WindowStateTests
     }
 
     [Fact]
-    public void SplitCollapseAndComboSelectionFollowTheirRules()
+    public void SplitCollapseComboSelectionAndTrackBarRangeFollowTheirRules()
     {
         using (var reg = new TestRegistryKey())
         using (var dialog = new CyvivikUiDialog())
@@ -314,6 +314,11 @@ public class WindowStateTests
             };
             Assert.Equal(0, loadedIndex(new object[] { "two", "zero", "one" }));
             Assert.Equal(2, loadedIndex(new object[] { "0", "1", "2" }));
+
+            state.saveControl(new TrackBar { Name = "track", Maximum = 10, Value = 7 });
+            var track = new TrackBar { Name = "track", Maximum = 5 };
+            Assert.True(state.loadControl(track));
+            Assert.Equal(5, track.Value);
         }
     }
 }

@@ -164,6 +164,7 @@ namespace Jalranix.CyvivikUi
             // Auto-complete is turned off while the list is open.
             AutoCompleteMode = System.Windows.Forms.AutoCompleteMode.None;
             AutoCompleteSource = System.Windows.Forms.AutoCompleteSource.None;
+            base.OnDropDown(e);
         }
 
         protected override void OnDrawItem(System.Windows.Forms.DrawItemEventArgs ea)

@@ -29,6 +29,17 @@ namespace Jalranix.CyvivikUi
             }
         }
 
+        /// <summary>
+        /// The grid copies the template into new rows with Clone; the NotAvailable flag is copied
+        /// with the cell.
+        /// </summary>
+        public override object Clone()
+        {
+            var cell = (CyvivikUiDataGridViewDisableButtonCell)base.Clone();
+            cell.mbNotAvailable = mbNotAvailable;
+            return cell;
+        }
+
         public bool NotAvailable
         {
             [return: MarshalAs(UnmanagedType.U1)]
@@ -105,11 +116,10 @@ namespace Jalranix.CyvivikUi
                     foreColor = SystemColors.GrayText;
                 }
                 ButtonRenderer.DrawButton(graphics, rect, state);
-                // Text is drawn only for a string formatted value. A null FormattedValue throws at
-                // GetType.
-                if (FormattedValue.GetType() == typeof(string))
+                // Text is drawn only for a string formatted value; a null one draws no text.
+                if (formattedValue is string)
                 {
-                    TextRenderer.DrawText(graphics, (string)FormattedValue, cellStyle.Font, rect,
+                    TextRenderer.DrawText(graphics, (string)formattedValue, cellStyle.Font, rect,
                         foreColor, TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.HorizontalCenter |
                         TextFormatFlags.VerticalCenter);
                 }

@@ -1027,11 +1027,11 @@ namespace Jalranix.CyvivikUi
 			}
 
 			// Any negative or missing value is skipped. A stored value outside the bar's current
-			// Minimum and Maximum makes the Value setter throw.
+			// Minimum and Maximum is moved to the nearer end.
 			int newPos = Convert.ToInt32(key.GetValue("Position", -1));
 			if (newPos >= 0)
 			{
-				sbarCtrl.Value = newPos;
+				sbarCtrl.Value = Math.Max(sbarCtrl.Minimum, Math.Min(newPos, sbarCtrl.Maximum));
 				return true;
 			}
 			return false;
