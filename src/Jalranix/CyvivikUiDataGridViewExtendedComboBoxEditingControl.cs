@@ -314,6 +314,7 @@ namespace Jalranix
 
 					ControlPaint.DrawStringDisabled(graphics, t,
 						this.DataGridView.Font, foreColor, textBoxRec, sf);
+					sf.Dispose();
 
 					ControlPaint.DrawComboButton(graphics, textboxBoundary, ComboButtonState);
 				}

@@ -193,7 +193,9 @@ namespace Jalranix.CyvivikUi
                             var cx = ImgList.ImageSize.Width;
                             var col = ea.ForeColor;
 
-                            ea.Graphics.DrawString(item, ea.Font, new SolidBrush(col), cx + r.Left + 8, r.Top);
+                            SolidBrush brush = new SolidBrush(col);
+                            ea.Graphics.DrawString(item, ea.Font, brush, cx + r.Left + 8, r.Top);
+                            brush.Dispose();
                             bHasImgIdx = true;
                         }
                     }
@@ -205,7 +207,9 @@ namespace Jalranix.CyvivikUi
                     if (!bHasImgIdx)
                     {
                         var col = ea.ForeColor;
-                        ea.Graphics.DrawString(item, ea.Font, new SolidBrush(col), r.Left, r.Top);
+                        SolidBrush brush = new SolidBrush(col);
+                        ea.Graphics.DrawString(item, ea.Font, brush, r.Left, r.Top);
+                        brush.Dispose();
                     }
                 }
             }

@@ -87,11 +87,11 @@ namespace Jalranix.CyvivikUi
             }
             else
             {
-                // The brush here is never disposed.
                 if ((paintParts & DataGridViewPaintParts.Background) != DataGridViewPaintParts.None)
                 {
                     var brush3 = new SolidBrush(cellStyle.BackColor);
                     graphics.FillRectangle(brush3, cellBounds);
+                    brush3.Dispose();
                 }
                 
                 if ((paintParts & DataGridViewPaintParts.Border) != DataGridViewPaintParts.None)

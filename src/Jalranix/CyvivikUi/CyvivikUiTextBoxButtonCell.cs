@@ -277,6 +277,7 @@ namespace Jalranix.CyvivikUi
                             Color.Empty,
                             backColor);
                     }
+                    cellBackground.Dispose();
 
                     // paint button foreground
                     ButtonRenderer.DrawButton(

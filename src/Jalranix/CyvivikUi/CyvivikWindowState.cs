@@ -176,9 +176,11 @@ namespace Jalranix.CyvivikUi
 				&& false == saveTrackbarCtrl(ctrl, theKey)
 				)
 			{
+				theKey.Close();
 				return false;
 			}
 
+			theKey.Close();
 			return true;
 		}
 
@@ -220,9 +222,11 @@ namespace Jalranix.CyvivikUi
 				&& false == loadTrackbarCtrl(ctrl, theKey)
 				)
 			{
+				theKey.Close();
 				return false;
 			}
 
+			theKey.Close();
 			return true;
 		}
 
@@ -248,6 +252,7 @@ namespace Jalranix.CyvivikUi
 				strCalcVar += arr[colSize].ToString();
 			}
 			theKey.SetValue(regSubKey, strCalcVar);
+			theKey.Close();
 
 			return true;
 		}
@@ -272,6 +277,7 @@ namespace Jalranix.CyvivikUi
 			{
 				arr.add(val);
 			}
+			theKey.Close();
 
 			return true;
 		}
@@ -301,6 +307,7 @@ namespace Jalranix.CyvivikUi
 			theKey = Registry.CurrentUser.CreateSubKey(newKeyPath);
 			theKey.SetValue("SortedColumn", state.mSortColumn);
 			theKey.SetValue("SortedOrder", state.mSortOrder);
+			theKey.Close();
 
 			return true;
 		}
@@ -325,6 +332,7 @@ namespace Jalranix.CyvivikUi
 			state.mSortColumn = newState;
 			newState = Convert.ToInt32(theKey.GetValue("SortedOrder", defSortOrder));
 			state.mSortOrder = newState;
+			theKey.Close();
 			
 			return true;
 		}
@@ -346,6 +354,7 @@ namespace Jalranix.CyvivikUi
 
 			RegistryKey theKey = Registry.CurrentUser.CreateSubKey(m_regPath);
 			theKey.SetValue(objName, val);
+			theKey.Close();
 			return true;
 		}
 		
@@ -357,6 +366,7 @@ namespace Jalranix.CyvivikUi
 			// The default -1 is not a string, so a missing value sets val to null and returns
 			// false.
 			string strValue = theKey.GetValue(objName, -1) as string;
+			theKey.Close();
 			val = strValue;
 			if (null == strValue) { return false; }
 			return true;
@@ -371,6 +381,7 @@ namespace Jalranix.CyvivikUi
 			// A missing value yields -1, and the method reports true whether or not a value was
 			// found.
 			val = Convert.ToInt32(theKey.GetValue(objName, -1));
+			theKey.Close();
 			
 			return true;
 		}
@@ -381,6 +392,7 @@ namespace Jalranix.CyvivikUi
 			string regPath = m_regPath;
 			RegistryKey theKey = Registry.CurrentUser.CreateSubKey(regPath);
 			theKey.SetValue(objName, val);
+			theKey.Close();
 			return true;
 		}
 		
@@ -466,6 +478,7 @@ namespace Jalranix.CyvivikUi
 					{
 						this.saveControl(ctrl); 
 					}
+					key.Close();
 				}
 
 				private void OnLoad(Object sender, EventArgs e)
@@ -523,6 +536,7 @@ namespace Jalranix.CyvivikUi
 			{
 				LoadStateEvent(this, key);
 			}
+			key.Close();
 		}
 
 				foreach (Control ctrl in m_Controls)
