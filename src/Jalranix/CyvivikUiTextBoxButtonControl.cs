@@ -237,11 +237,9 @@ namespace Jalranix
 				}
 				if (width < 0) {
 					Size size = TextRenderer.MeasureText(mButton.Text, mButton.Font);
-					// If the text is at least as wide as the control, the measured width is not
-					// used and only the 6-pixel padding remains from the negative input.
-					if (size.Width < this.Size.Width) {
-						width = size.Width;
-					}
+					// Text too wide for the control gives a button 2 pixels narrower than the
+					// control, as a too-large width does.
+					width = Math.Min(size.Width, this.Size.Width - 8);
 					width += 6;
 				}
 				// The text box takes whatever width the button leaves; both are 2 pixels shorter
@@ -353,9 +351,9 @@ namespace Jalranix
 					return base.CellTemplate;
 				}
 				set {
-					// Rejects any template whose type cannot take a CyvivikUiTextBoxButtonCell; null
-					// is let through to the base setter.
-					if (value != null && !value.GetType().IsAssignableFrom(typeof(CyvivikUiTextBoxButtonCell))) {
+					// Rejects any template that is not a CyvivikUiTextBoxButtonCell or derived from
+					// it; null is let through to the base setter.
+					if (value != null && !typeof(CyvivikUiTextBoxButtonCell).IsAssignableFrom(value.GetType())) {
 						throw new InvalidCastException("Must be a CyvivikUiTextBoxButtonCell");
 					}
 					base.CellTemplate = value;
