@@ -119,8 +119,7 @@ namespace Jalranix
 
 					// Centers the glyph vertically; for example a 22-pixel cell and a 13-pixel
 					// glyph give an offset of 4.
-					int num = (cellBounds.Height - glyphSize.Height) / 2;
-					point.Y += num;
+					point.Y += (cellBounds.Height - glyphSize.Height) / 2;
 					point.X += 2;
 					// Draw the checkbox only if there's enough room for it: 
 					if (glyphSize.Width + 4 < cellBounds.Width) {

@@ -173,7 +173,7 @@ namespace Jalranix
 			/// </summary>
 			public override Object Clone()
 			{
-				return (CyvivikUiDataGridViewExtendedComboBoxCell)base.Clone();
+				return base.Clone();
 			}
 
 			// Define the type of the editing control
@@ -310,7 +310,7 @@ namespace Jalranix
 						foreColor = SystemColors.Highlight;
 					}
 
-					textBoxRec = (RectangleF)buttonBoundary;
+					textBoxRec = buttonBoundary;
 
 					ControlPaint.DrawStringDisabled(graphics, t,
 						this.DataGridView.Font, foreColor, textBoxRec, sf);

@@ -32,9 +32,8 @@ namespace Jalranix
 
 			private void DisposeComponents()
 			{
-				IContainer iContainer = components;
-				if (iContainer != null) {
-					iContainer.Dispose();
+				if (components != null) {
+					components.Dispose();
 				}
 			}
 

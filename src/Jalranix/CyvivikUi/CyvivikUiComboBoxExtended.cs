@@ -190,11 +190,8 @@ namespace Jalranix.CyvivikUi
                         {
                             ImgList.Draw(ea.Graphics, r.Left + 4, r.Top, idx);
 
-                            var cx = ImgList.ImageSize.Width;
-                            var col = ea.ForeColor;
-
-                            SolidBrush brush = new SolidBrush(col);
-                            ea.Graphics.DrawString(item, ea.Font, brush, cx + r.Left + 8, r.Top);
+                            SolidBrush brush = new SolidBrush(ea.ForeColor);
+                            ea.Graphics.DrawString(item, ea.Font, brush, ImgList.ImageSize.Width + r.Left + 8, r.Top);
                             brush.Dispose();
                             bHasImgIdx = true;
                         }
@@ -206,8 +203,7 @@ namespace Jalranix.CyvivikUi
                     // the image throws.
                     if (!bHasImgIdx)
                     {
-                        var col = ea.ForeColor;
-                        SolidBrush brush = new SolidBrush(col);
+                        SolidBrush brush = new SolidBrush(ea.ForeColor);
                         ea.Graphics.DrawString(item, ea.Font, brush, r.Left, r.Top);
                         brush.Dispose();
                     }
@@ -281,7 +277,7 @@ namespace Jalranix.CyvivikUi
                     }
                     finally
                     {
-                        ((IDisposable)mImgIndex).Dispose();
+                        mImgIndex.Dispose();
                     }
                 }
             }

@@ -101,19 +101,15 @@ namespace Jalranix.CyvivikUi
                             }
                         }
 
-                        Color color = Style.BackColor;
-                        buttonTextBox.BackColor = color;
+                        buttonTextBox.BackColor = Style.BackColor;
 
-                        Color textBoxFColor = Style.ForeColor;
-                        buttonTextBox.ForeColor = textBoxFColor;
+                        buttonTextBox.ForeColor = Style.ForeColor;
 
                         // don't let the text show through
-                        color = Style.BackColor;
                         // The read-only colors equal the normal ones, so a read-only value is
                         // drawn like an editable one.
-                        buttonTextBox.BackColorReadOnly = color;
-                        Color forceColor = Style.ForeColor;
-                        buttonTextBox.ForeColorReadOnly = forceColor;
+                        buttonTextBox.BackColorReadOnly = Style.BackColor;
+                        buttonTextBox.ForeColorReadOnly = Style.ForeColor;
                     }
                 }
             }
@@ -314,7 +310,7 @@ namespace Jalranix.CyvivikUi
                 // Values that are not strings are stored but not pushed to the editing control.
                 if (buttonCtrl != null && newValue != null)
                 {
-                    buttonCtrl.TextBoxValue = (String)newValue;
+                    buttonCtrl.TextBoxValue = newValue;
                 }
             }
 
@@ -497,10 +493,8 @@ namespace Jalranix.CyvivikUi
         // ====================================================================
         protected Rectangle getBtnRect()
         {
-            Rectangle cellBtnBounds = new Rectangle();
-
             // default parent rectangle
-            cellBtnBounds = DataGridView.GetCellDisplayRectangle(ColumnIndex, RowIndex, false);
+            Rectangle cellBtnBounds = DataGridView.GetCellDisplayRectangle(ColumnIndex, RowIndex, false);
 
             // calculate button area within the cell
             int ITEM_WIDTH;
@@ -516,9 +510,8 @@ namespace Jalranix.CyvivikUi
             cellBtnBounds.Width = ITEM_WIDTH;
 
             cellBtnBounds.Height = cellBtnBounds.Height - borders.Height;
-            int nNewY = cellBtnBounds.Y - 1;
             // The button moves one pixel up, then down by the top border width.
-            cellBtnBounds.Y = borders.Y + nNewY;
+            cellBtnBounds.Y = borders.Y + cellBtnBounds.Y - 1;
 
             return cellBtnBounds;
         }

@@ -315,12 +315,11 @@ namespace Jalranix.CyvivikUi
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool loadGridStateFromReg(string regPath, ref CyvivikDataGridViewState state, string defColWidths, string defColOrder, string defColVisibility, int defSortColumn, int defSortOrder)
 		{
-			CyvivikDataGridViewState gridState = state;
-			if (null == gridState) { return false; }
+			if (null == state) { return false; }
 			
 			// The three arrays are loaded into the caller's state object. A missing value uses the
 			// matching default string.
-			this.loadIntArrFromReg(regPath, "ColumnWidths", ref gridState.mColWidths, defColWidths);
+			this.loadIntArrFromReg(regPath, "ColumnWidths", ref state.mColWidths, defColWidths);
 			this.loadIntArrFromReg(regPath, "ColumnOrder", ref state.mColOrder, defColOrder);
 			this.loadIntArrFromReg(regPath, "ColumnVisibility", ref state.mColVisibility, defColVisibility);
 						
@@ -328,10 +327,8 @@ namespace Jalranix.CyvivikUi
 			String newKeyPath;
 			newKeyPath = m_regPath + "\\" + regPath;
 			theKey = Registry.CurrentUser.CreateSubKey(newKeyPath);
-			int newState = Convert.ToInt32(theKey.GetValue("SortedColumn", defSortColumn));
-			state.mSortColumn = newState;
-			newState = Convert.ToInt32(theKey.GetValue("SortedOrder", defSortOrder));
-			state.mSortOrder = newState;
+			state.mSortColumn = Convert.ToInt32(theKey.GetValue("SortedColumn", defSortColumn));
+			state.mSortOrder = Convert.ToInt32(theKey.GetValue("SortedOrder", defSortOrder));
 			theKey.Close();
 			
 			return true;
@@ -375,9 +372,8 @@ namespace Jalranix.CyvivikUi
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool loadInt(string objName, ref int val)
 		{
-            string regPath = m_regPath;
             RegistryKey theKey;
-			theKey = Registry.CurrentUser.CreateSubKey(regPath);
+			theKey = Registry.CurrentUser.CreateSubKey(m_regPath);
 			// A missing value yields -1, and the method reports true whether or not a value was
 			// found.
 			val = Convert.ToInt32(theKey.GetValue(objName, -1));
@@ -389,8 +385,7 @@ namespace Jalranix.CyvivikUi
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool saveInt(string objName, ref int val)
 		{
-			string regPath = m_regPath;
-			RegistryKey theKey = Registry.CurrentUser.CreateSubKey(regPath);
+			RegistryKey theKey = Registry.CurrentUser.CreateSubKey(m_regPath);
 			theKey.SetValue(objName, val);
 			theKey.Close();
 			return true;
@@ -521,15 +516,11 @@ namespace Jalranix.CyvivikUi
 					// WindowState.
 					showState = (FormWindowState)key.GetValue("WindowState", m_parent.WindowState);
 
-					Point p;
-			p = new Point(left, top);
                     // Location and Size are set before WindowState, so the restored Normal bounds
                     // become the bounds the window returns to after a saved Maximized state.
-                    m_parent.Location = p;
+                    m_parent.Location = new Point(left, top);
 
-					Size s;
-			s = new Size(width, height);
-					m_parent.Size = s;
+					m_parent.Size = new Size(width, height);
 					m_parent.WindowState = showState;
 
 			if (LoadStateEvent != null)
@@ -839,8 +830,7 @@ namespace Jalranix.CyvivikUi
 			{
 				// Panel1 is collapsed only when the stored value is nonzero. When saving of the
 				// collapsed state is off, the other branch always forces the panel open.
-				byte isCollapsed = (Convert.ToInt32(key.GetValue("Panel1 Collapsed", 0)) == 0) ? (byte)(0) : (byte)(1);
-				splitCtrl.Panel1Collapsed = (isCollapsed != 0);
+				splitCtrl.Panel1Collapsed = Convert.ToInt32(key.GetValue("Panel1 Collapsed", 0)) != 0;
 			}
 			else
 			{
@@ -939,7 +929,7 @@ namespace Jalranix.CyvivikUi
 				var loadflag = Convert.ToInt32(key.GetValue("Checked", -1));
 				if (loadflag >= 0)
 				{
-					bool newchecked = (byte)(loadflag == 0 ? 0 : 1) != 0;
+					bool newchecked = loadflag != 0;
 
 					if (checkCtrl.Checked != newchecked)
 					{
@@ -998,9 +988,9 @@ namespace Jalranix.CyvivikUi
 				var loadflag = Convert.ToInt32(key.GetValue("Collapsed", -1));
 				if (loadflag >= 0)
 				{
-					bool newcollapse = (byte)(loadflag == 0 ? 0 : 1) != 0;
+					bool newcollapse = loadflag != 0;
 
-					if (newcollapse == true)
+					if (newcollapse)
 					{
 						groupCtrl.collapse();
 					}
