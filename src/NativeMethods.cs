@@ -11,7 +11,7 @@ internal static class NativeMethods
     public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
 
     [DllImport("user32.dll", EntryPoint = "AppendMenuW", CharSet = CharSet.Unicode)]
-    public static extern int AppendMenuW(int hMenu, int Flagsw, int IDNewItem, string lpNewItem);
+    public static extern int AppendMenuW(int hMenu, int uFlags, int IDNewItem, string lpNewItem);
 
     [DllImport("user32.dll", EntryPoint = "GetMenuItemID", CharSet = CharSet.Unicode)]
     public static extern uint GetMenuItemID(int hMenu, int nPos);

@@ -101,10 +101,10 @@ namespace Jalranix
 				else if (ReadOnly) {
 					// Paint the cell's background: 
 					if ((paintParts & DataGridViewPaintParts.Background) != 0) {
-						Brush brush2 = new SolidBrush(Selected ? cellStyle.SelectionBackColor : cellStyle.BackColor);
+						Brush brush = new SolidBrush(Selected ? cellStyle.SelectionBackColor : cellStyle.BackColor);
 
-						graphics.FillRectangle(brush2, cellBounds);
-						brush2.Dispose();
+						graphics.FillRectangle(brush, cellBounds);
+						brush.Dispose();
 					}
 
 					if ((paintParts & DataGridViewPaintParts.Border) != 0) {

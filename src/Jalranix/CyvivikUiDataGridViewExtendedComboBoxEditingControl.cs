@@ -236,8 +236,8 @@ namespace Jalranix
 				}
 
 				ButtonState ComboButtonState = new ButtonState();
+				Rectangle textBoundary;
 				Rectangle buttonBoundary;
-				Rectangle textboxBoundary;
 				// RectangleF is used here, because DrawString uses a RectangleF.
 				RectangleF textBoxRec;
 				Color foreColor;
@@ -251,23 +251,23 @@ namespace Jalranix
 				ExtraComboButtonSpace=-1-SystemInformation.VerticalScrollBarWidth;
 				DeltaX=cellBounds.X+ExtraComboButtonSpace;
 
-				textboxBoundary = new Rectangle(cellBounds.Width + DeltaX,
+				buttonBoundary = new Rectangle(cellBounds.Width + DeltaX,
 														cellBounds.Y + 1,
 														SystemInformation.VerticalScrollBarWidth,
 														cellBounds.Height - 2);
 
 				// Text is laid out across the whole cell, so a long value can run under the
 				// drop-down button.
-				buttonBoundary = new Rectangle(cellBounds.X,
+				textBoundary = new Rectangle(cellBounds.X,
 															cellBounds.Y,
 															cellBounds.Width,
 															cellBounds.Height);
 
-				string t = "";
+				string text = "";
 
 				// The formattedValue passed in is drawn, so formatting applied by the grid appears.
 				if (formattedValue != null) {
-					t = formattedValue.ToString();
+					text = formattedValue.ToString();
 				}
 
 				if (Application.RenderWithVisualStyles) {
@@ -282,11 +282,11 @@ namespace Jalranix
 
 					foreColor=cellStyle.ForeColor;
 
-					TextRenderer.DrawText(graphics, t,
-							  this.DataGridView.Font, buttonBoundary, foreColor,
+					TextRenderer.DrawText(graphics, text,
+							  this.DataGridView.Font, textBoundary, foreColor,
 							  TextFormatFlags.VerticalCenter | TextFormatFlags.PreserveGraphicsClipping);
 
-					ComboBoxRenderer.DrawDropDownButton(graphics, textboxBoundary, comboBoxState);
+					ComboBoxRenderer.DrawDropDownButton(graphics, buttonBoundary, comboBoxState);
 				} else {
 					StringFormat sf = new StringFormat();
 
@@ -310,13 +310,13 @@ namespace Jalranix
 						foreColor = SystemColors.Highlight;
 					}
 
-					textBoxRec = buttonBoundary;
+					textBoxRec = textBoundary;
 
-					ControlPaint.DrawStringDisabled(graphics, t,
+					ControlPaint.DrawStringDisabled(graphics, text,
 						this.DataGridView.Font, foreColor, textBoxRec, sf);
 					sf.Dispose();
 
-					ControlPaint.DrawComboButton(graphics, textboxBoundary, ComboButtonState);
+					ControlPaint.DrawComboButton(graphics, buttonBoundary, ComboButtonState);
 				}
 			}
 		} // CyvivikUiDataGridViewExtendedComboBoxCell

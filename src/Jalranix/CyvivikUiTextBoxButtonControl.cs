@@ -53,11 +53,11 @@ namespace Jalranix
 			/// The handler is copied to a local first so a concurrent remove cannot null it between
 			/// the check and the call.
 			/// </summary>
-			protected void raise_TextBoxTextChanged(object value0, EventArgs value1)
+			protected void raise_TextBoxTextChanged(object sender, EventArgs e)
 			{
 				EventHandler textBoxTextChanged = mTextBoxTextChangedHandler;
 				if (textBoxTextChanged != null) {
-					textBoxTextChanged(value0, value1);
+					textBoxTextChanged(sender, e);
 				}
 			}
 
@@ -73,11 +73,11 @@ namespace Jalranix
 				}
 			}
 
-			protected void raise_TextBoxValidated(object value0, EventArgs value1)
+			protected void raise_TextBoxValidated(object sender, EventArgs e)
 			{
 				EventHandler textBoxValidated = mTextBoxValidatedHandler;
 				if (textBoxValidated != null) {
-					textBoxValidated(value0, value1);
+					textBoxValidated(sender, e);
 				}
 			}
 
@@ -93,11 +93,11 @@ namespace Jalranix
 				}
 			}
 
-			protected void raise_ButtonClicked(object value0, EventArgs value1)
+			protected void raise_ButtonClicked(object sender, EventArgs e)
 			{
 				EventHandler buttonClicked = mButtonClickedHandler;
 				if (buttonClicked != null) {
-					buttonClicked(value0, value1);
+					buttonClicked(sender, e);
 				}
 			}
 
@@ -243,11 +243,11 @@ namespace Jalranix
 				}
 				// The text box takes whatever width the button leaves; both are 2 pixels shorter
 				// than the control.
-				int num = this.Size.Width - width;
-				mTextBox.Size = new Size(num, this.Size.Height - 2);
+				int textBoxWidth = this.Size.Width - width;
+				mTextBox.Size = new Size(textBoxWidth, this.Size.Height - 2);
 				mButton.Size = new Size(width, this.Size.Height - 2);
 				mButton.MinimumSize = new Size(width, this.Size.Height - 2);
-				mButton.Location = new Point(num, 0);
+				mButton.Location = new Point(textBoxWidth, 0);
 				mTextBox.Location = new Point(0, 0);
 				return width;
 			}

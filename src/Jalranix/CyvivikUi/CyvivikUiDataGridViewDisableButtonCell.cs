@@ -15,16 +15,16 @@ namespace Jalranix.CyvivikUi
         {
             // The cell is disposed only if setting the field throws, since then the flag stays
             // false.
-            bool bDispose = false;
+            bool bOk = false;
 
             try
             {
                 mbNotAvailable = false;
-                bDispose = true;
+                bOk = true;
             }
             finally
             {
-                if (!bDispose)
+                if (!bOk)
                     base.Dispose(true);
             }
         }
@@ -65,19 +65,19 @@ namespace Jalranix.CyvivikUi
             {
                 if ((paintParts & DataGridViewPaintParts.Background) != DataGridViewPaintParts.None)
                 {
-                    Brush brush2;
+                    Brush brush;
 
                     if ((elementState & DataGridViewElementStates.Selected) != DataGridViewElementStates.None)
                     {
-                        brush2 = new SolidBrush(cellStyle.SelectionBackColor);
+                        brush = new SolidBrush(cellStyle.SelectionBackColor);
                     }
                     else
                     {
-                        brush2 = new SolidBrush(Color.LightGray);
+                        brush = new SolidBrush(Color.LightGray);
                     }
                     
-                    graphics.FillRectangle(brush2, cellBounds);
-                    brush2.Dispose();
+                    graphics.FillRectangle(brush, cellBounds);
+                    brush.Dispose();
                 }
                 
                 if ((paintParts & DataGridViewPaintParts.Border) != DataGridViewPaintParts.None)
@@ -89,9 +89,9 @@ namespace Jalranix.CyvivikUi
             {
                 if ((paintParts & DataGridViewPaintParts.Background) != DataGridViewPaintParts.None)
                 {
-                    var brush3 = new SolidBrush(cellStyle.BackColor);
-                    graphics.FillRectangle(brush3, cellBounds);
-                    brush3.Dispose();
+                    var brush = new SolidBrush(cellStyle.BackColor);
+                    graphics.FillRectangle(brush, cellBounds);
+                    brush.Dispose();
                 }
                 
                 if ((paintParts & DataGridViewPaintParts.Border) != DataGridViewPaintParts.None)
@@ -101,11 +101,11 @@ namespace Jalranix.CyvivikUi
                 // The button fills the cell minus its border widths, so the border painted above
                 // stays visible.
                 var rect = cellBounds;
-                var rect2 = BorderWidths(advancedBorderStyle);
-                rect.X += rect2.X;
-                rect.Y += rect2.Y;
-                rect.Height -= rect2.Height;
-                rect.Width -= rect2.Width;
+                var borders = BorderWidths(advancedBorderStyle);
+                rect.X += borders.X;
+                rect.Y += borders.Y;
+                rect.Height -= borders.Height;
+                rect.Width -= borders.Width;
                 var state = PushButtonState.Normal;
                 var foreColor = cellStyle.ForeColor;
                 // A read-only cell is drawn as a disabled button with grey text, but it is still

@@ -497,17 +497,17 @@ namespace Jalranix.CyvivikUi
             Rectangle cellBtnBounds = DataGridView.GetCellDisplayRectangle(ColumnIndex, RowIndex, false);
 
             // calculate button area within the cell
-            int ITEM_WIDTH;
+            int btnWidth;
             CyvivikPropertyStringButton p = getProperty();
             // Without a property, the whole display rectangle is returned.
             if (p == null) return cellBtnBounds;
-            ITEM_WIDTH = p.ButtonWidth - 2;
+            btnWidth = p.ButtonWidth - 2;
             // BorderWidths holds border widths, not a position: Y is the top width and Height the
             // bottom width.
             Rectangle borders = BorderWidths(DataGridView.AdvancedCellBorderStyle);
-            // With Right at 300 and ButtonWidth 40, ITEM_WIDTH is 38 and X is 260.
-            cellBtnBounds.X = cellBtnBounds.Right - ITEM_WIDTH - 2;
-            cellBtnBounds.Width = ITEM_WIDTH;
+            // With Right at 300 and ButtonWidth 40, btnWidth is 38 and X is 260.
+            cellBtnBounds.X = cellBtnBounds.Right - btnWidth - 2;
+            cellBtnBounds.Width = btnWidth;
 
             cellBtnBounds.Height = cellBtnBounds.Height - borders.Height;
             // The button moves one pixel up, then down by the top border width.

@@ -241,17 +241,17 @@ namespace Jalranix.CyvivikUi
 			// string.
 			newKeyPath = m_regPath + "\\" + regPath;
 			theKey = Registry.CurrentUser.CreateSubKey(newKeyPath);
-			string strCalcVar;
-			strCalcVar = "";
-			for (int colSize=0; colSize < arr.Count; colSize++)
+			string strVals;
+			strVals = "";
+			for (int i=0; i < arr.Count; i++)
 			{
-				if (!string.IsNullOrEmpty(strCalcVar))
+				if (!string.IsNullOrEmpty(strVals))
 				{
-					strCalcVar += ",";
+					strVals += ",";
 				}
-				strCalcVar += arr[colSize].ToString();
+				strVals += arr[i].ToString();
 			}
-			theKey.SetValue(regSubKey, strCalcVar);
+			theKey.SetValue(regSubKey, strVals);
 			theKey.Close();
 
 			return true;
@@ -600,35 +600,35 @@ namespace Jalranix.CyvivikUi
 			}
 
 			{
-				string strCalcVar;
-				strCalcVar = "";
+				string strWidths;
+				strWidths = "";
 				foreach (DataGridViewColumn column in cols)
 				{
 					if (null == column) { continue; }
-					if (!string.IsNullOrEmpty(strCalcVar))
+					if (!string.IsNullOrEmpty(strWidths))
 					{
-						strCalcVar += ",";
+						strWidths += ",";
 					}
 					// Widths and display indexes are written in column-collection order, one
 					// comma-separated entry per non-null column. For example, three columns 80,
 					// 120, 60 give "80,120,60".
-					strCalcVar += column.Width;
+					strWidths += column.Width;
 				}
-				key.SetValue("ColumnWidths", strCalcVar);
+				key.SetValue("ColumnWidths", strWidths);
 			}
 			{
-				string strCalcVar;
-				strCalcVar = "";
+				string strOrder;
+				strOrder = "";
 				foreach (DataGridViewColumn column in cols)
 				{
 					if (null == column) { continue; }
-					if (!string.IsNullOrEmpty(strCalcVar))
+					if (!string.IsNullOrEmpty(strOrder))
 					{
-						strCalcVar += ",";
+						strOrder += ",";
 					}
-					strCalcVar += column.DisplayIndex;
+					strOrder += column.DisplayIndex;
 				}
-				key.SetValue("ColumnOrder", strCalcVar);
+				key.SetValue("ColumnOrder", strOrder);
 			}
 			{
 				string savevals;
@@ -1007,14 +1007,14 @@ namespace Jalranix.CyvivikUi
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool saveTrackbarCtrl(Control ctrl, RegistryKey key)
 		{
-			TrackBar sbarCtrl;
+			TrackBar trackCtrl;
 
-			sbarCtrl = ctrl as TrackBar;
-			if (null == sbarCtrl)
+			trackCtrl = ctrl as TrackBar;
+			if (null == trackCtrl)
 			{
 				return false;
 			}
-			key.SetValue("Position", sbarCtrl.Value);
+			key.SetValue("Position", trackCtrl.Value);
 
 			return true;
 		}
@@ -1022,10 +1022,10 @@ namespace Jalranix.CyvivikUi
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool loadTrackbarCtrl(Control ctrl, RegistryKey key)
 		{
-			TrackBar sbarCtrl;
+			TrackBar trackCtrl;
 
-			sbarCtrl = ctrl as TrackBar;
-			if (null == sbarCtrl)
+			trackCtrl = ctrl as TrackBar;
+			if (null == trackCtrl)
 			{
 				return false;
 			}
@@ -1035,7 +1035,7 @@ namespace Jalranix.CyvivikUi
 			int newPos = Convert.ToInt32(key.GetValue("Position", -1));
 			if (newPos >= 0)
 			{
-				sbarCtrl.Value = Math.Max(sbarCtrl.Minimum, Math.Min(newPos, sbarCtrl.Maximum));
+				trackCtrl.Value = Math.Max(trackCtrl.Minimum, Math.Min(newPos, trackCtrl.Maximum));
 				return true;
 			}
 			return false;
