@@ -108,8 +108,8 @@ namespace Jalranix.CyvivikUi
                 case Keys.Down:
                 case Keys.Right:
                 case Keys.Left:
-                case Keys.Next:
-                case Keys.Prior:
+                case Keys.PageDown:
+                case Keys.PageUp:
                 case Keys.Home:
                 case Keys.End:
                     return true;

@@ -446,7 +446,7 @@ namespace Jalranix.CyvivikUi
                             }
                         }
                         // first click selects the cell
-                        bClickedOnce = bClickedOnce ? false : true;
+                        bClickedOnce = !bClickedOnce;
                     }
                 }
             }

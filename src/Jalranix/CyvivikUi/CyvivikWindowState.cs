@@ -13,9 +13,9 @@ using System.Runtime.InteropServices;
 namespace Jalranix.CyvivikUi
 {
     /// <summary>
-    /// The CyvivikWindowState class supports the saving and restoring of window, disalog,
+    /// The CyvivikWindowState class supports the saving and restoring of window, dialog,
     /// and control size, position, and states, from and to the Windows Registry.
-    /// Which state to save/restore can be limitted by using the
+    /// Which state to save/restore can be limited by using the
     /// constructor that accepts a parameter.
     /// </summary>
     public partial class CyvivikWindowState
@@ -99,7 +99,7 @@ namespace Jalranix.CyvivikUi
 		{
             mSaveCollapsedState = false;
             init(parent, registryPath);
-			m_alwaysSave = alwaysSave; ;
+			m_alwaysSave = alwaysSave;
 		}
 
         public CyvivikWindowState(CyvivikUiDialog parent, string registryPath)
